@@ -73,10 +73,14 @@ namespace setWOL_Win
 			process1.StartInfo.RedirectStandardOutput=true;
 			process1.StartInfo.WindowStyle=ProcessWindowStyle.Hidden;
 	
-			if (startProcess(process1,true)!=0)
+			if (startProcess(process1,false)!=0)
 				return 1;
 
-			StreamReader StandardOutput=process1.StandardOutput;
+			// Read all its output before waiting, or a full pipe blocks it for ever
+			StringReader StandardOutput=new StringReader(process1.StandardOutput.ReadToEnd());
+			process1.WaitForExit();
+			if (process1.ExitCode!=0)
+				return 1;
 			
 			while ((sOutput = StandardOutput.ReadLine()) != null) 
 			{
@@ -172,7 +176,7 @@ namespace setWOL_Win
 							}
 						}
 					}
-					if (process.ExitCode != 0)
+					if (wait && process.ExitCode != 0)
 						returnCode=process.ExitCode;     
 					return returnCode;
 				}

@@ -17,14 +17,20 @@ namespace setWOL_Win.Tests
 			process.StartInfo.UseShellExecute=false;
 			process.StartInfo.EnvironmentVariables["PATH"]=Path.GetFullPath(Path.Combine(bin, "../../../../../stubs")) + ":" + Environment.GetEnvironmentVariable("PATH");
 			process.StartInfo.EnvironmentVariables["STUB_DEVICES"]=devices;
-			return Form1.startProcess(process,true);
+			process.Start();
+			if (!process.WaitForExit(60000))
+				process.Kill(); // hung
+			process.WaitForExit();
+			return process.ExitCode;
 		}
 
 		[Fact]
 		public void ArmsTheProgrammableNetworkAdapters()
 		{
 			string devices=Path.GetTempFileName();
-			string table="net\tprogrammable\tIntel(R) PRO/1000 MT Network Connection\nnet\t-\tWAN Miniport (IP)\nkeyboard\tprogrammable\tHID Keyboard Device\nnet\tprogrammable\tRealtek PCIe GbE Family Controller\n";
+			string table="net\tprogrammable\tIntel(R) PRO/1000 MT Network Connection\nnet\t-\tWAN Miniport (IP)\nkeyboard\tprogrammable\tHID Keyboard Device\n";
+			// More wake-capable devices than a pipe holds, before the last adapter
+			table+=new System.Text.StringBuilder().Insert(0, "keyboard\tprogrammable\tHID Keyboard Device\n", 5000) + "net\tprogrammable\tRealtek PCIe GbE Family Controller\n";
 			File.WriteAllText(devices, table);
 
 			Assert.Equal(0, runSetWOL(devices));
